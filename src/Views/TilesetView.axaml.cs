@@ -1,0 +1,13 @@
+using Avalonia.Controls;
+
+namespace BELTEZA.Game.RPG.Importer.Views;
+
+public partial class TilesetView : UserControl
+{
+	public TilesetView()
+	{
+		// Loads the markup; row Clone and Remove buttons reach commands through the named root's
+		// DataContext.
+		this.InitializeComponent();
+	}
+}
