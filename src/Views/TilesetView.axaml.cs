@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
 
 namespace BELTEZA.Game.RPG.Importer.Views;
 
@@ -8,6 +9,6 @@ public partial class TilesetView : UserControl
 	{
 		// Loads the markup; row Clone and Remove buttons reach commands through the named root's
 		// DataContext.
-		this.InitializeComponent();
+		AvaloniaXamlLoader.Load(this);
 	}
 }

@@ -1,0 +1,7 @@
+using BELTEZA.Game.Shared.Models;
+
+namespace BELTEZA.Game.Editors.Shared.ViewModels;
+
+public abstract class ViewModelBase : Observable
+{
+}
