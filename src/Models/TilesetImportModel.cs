@@ -58,6 +58,9 @@ public class TilesetImportModel : Observable
                             // switch.
                             newParams.Populate(parameters.Serialize());
                         }
+                        // Set after Populate so the copied settings cannot overwrite the new
+                        // version.
+                        newParams.Version = Version;
                         // After copying, a tile size not supported by the new version is reset to
                         // the first supported size. This check is skipped when
                         // IgnoreTileSizeRestrictions was carried over as true. An empty list gives
@@ -66,9 +69,6 @@ public class TilesetImportModel : Observable
                         {
                             newParams.TileSize = newParams.SupportedTileSizes.FirstOrDefault();
                         }
-                        // Set after Populate so the copied settings cannot overwrite the new
-                        // version.
-                        newParams.Version = Version;
                         break;
                 }
 
