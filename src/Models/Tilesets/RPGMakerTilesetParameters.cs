@@ -94,6 +94,11 @@ public class RPGMakerTilesetParameters : TilesetParameters
     /// </summary>
     private sealed record Tile(SKBitmap Image, SKRectI[] Parts, bool StartsRow);
 
+    /// <summary>
+    /// The size of an autotile quarter.
+    /// </summary>
+    private int Half => TileSize / 2;
+
     public override void Export(TilesetImportModel model)
     {
         var inputs = ImageFiles.Read(model.OutputFile, model.InputFiles);
@@ -113,14 +118,13 @@ public class RPGMakerTilesetParameters : TilesetParameters
                     (column, row) = (0, row + 1);
             }
 
-            int half = TileSize / 2;
             using var output = new SKBitmap(TilesPerRow * TileSize, (column > 0 ? row + 1 : row) * TileSize);
             using (var canvas = new SKCanvas(output))
             {
                 canvas.Clear(SKColors.Transparent);
                 foreach (var (tile, x, y) in places)
                     for (int i = 0; i < tile.Parts.Length; i++)
-                        ImageFiles.Copy(canvas, tile.Image, tile.Parts[i], x * TileSize + i % 2 * half, y * TileSize + i / 2 * half);
+                        ImageFiles.Copy(canvas, tile.Image, tile.Parts[i], x * TileSize + i % 2 * Half, y * TileSize + i / 2 * Half);
             }
             ImageFiles.Write(output, model.OutputFile);
         }
@@ -139,15 +143,14 @@ public class RPGMakerTilesetParameters : TilesetParameters
         if (!autotiles)
             return WholeTiles(image);
 
-        int half = TileSize / 2;
         if (Version == TilesetVersion.RPGMakerXP)
         {
             // An XP autotile file holds frames of 3 x 4 tiles side by side, each read as a floor block.
             return Enumerable.Range(0, image.Width / (3 * TileSize)).SelectMany(frame =>
-                Expand(image, Floor, (qx, qy) => new SKPointI(frame * 3 * TileSize + XPColumns[qx] * half, XPRows[qy] * half)));
+                Expand(image, Floor, (qx, qy) => new SKPointI(frame * 3 * TileSize + XPColumns[qx] * Half, XPRows[qy] * Half)));
         }
         return Blocks().SelectMany(block =>
-            Expand(image, block.Shapes, (qx, qy) => new SKPointI((block.X * 2 + qx) * half, (block.Y * 2 + qy) * half)));
+            Expand(image, block.Shapes, (qx, qy) => new SKPointI((block.X * 2 + qx) * Half, (block.Y * 2 + qy) * Half)));
     }
 
     /// <summary>
@@ -170,9 +173,8 @@ public class RPGMakerTilesetParameters : TilesetParameters
     /// <param name="quarter">The top-left pixel of the block's quarter (qx, qy).</param>
     private List<Tile> Expand(SKBitmap image, int[][] shapes, Func<int, int, SKPointI> quarter)
     {
-        int half = TileSize / 2;
         var tiles = shapes.Select((shape, index) => new Tile(image,
-            Enumerable.Range(0, 4).Select(i => SKRectI.Create(quarter(shape[2 * i], shape[2 * i + 1]), new SKSizeI(half, half))).ToArray(),
+            Enumerable.Range(0, 4).Select(i => SKRectI.Create(quarter(shape[2 * i], shape[2 * i + 1]), new SKSizeI(Half, Half))).ToArray(),
             index == 0)).ToList();
         var bounds = SKRectI.Create(image.Width, image.Height);
         return tiles.All(tile => tile.Parts.All(bounds.Contains)) ? tiles : [];
