@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Input;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
@@ -62,6 +64,31 @@ public class RowTests
         Assert.Equal(CharacterVersion.RPGMakerMV, loadedCharacter.Version);
         Assert.Equal("$hero.png", Assert.Single(loadedCharacter.InputFiles).Data);
         Assert.IsType<RPGMakerCharacterParameters>(loadedCharacter.Parameters);
+
+        // Through the Character tab's Load: a list saved by the Tileset tab is refused with a
+        // message and the tab keeps its rows; a list of its own replaces them.
+        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+        File.WriteAllText(path, new List<TilesetImportModel> { tilesetRow }.Serialize());
+        TestApp.Pick(path);
+        var tab = new CharacterViewModel();
+        var window = new Window { Content = tab };
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        var rows = (IList<CharacterImportModel>)window.GetVisualDescendants().OfType<ListBox>().Single().ItemsSource;
+        tab.AddCommand.Execute(null);
+        tab.AddCommand.Execute(null);
+
+        tab.LoadCommand.Execute(null);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(2, rows.Count);
+        Assert.Contains(OverlayLayer.GetOverlayLayer(App.Shell).GetVisualDescendants().OfType<TextBlock>(), text => text.Text == "Error");
+
+        File.WriteAllText(path, new List<CharacterImportModel> { characterRow }.Serialize());
+        tab.LoadCommand.Execute(null);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal("$hero.png", Assert.Single(rows).InputFiles.Single().Data);
+        window.Close();
+        File.Delete(path);
     }
 
     [AvaloniaFact]

@@ -194,16 +194,24 @@ namespace BELTEZA.Game.RPG.Importer.ViewModels
 
             if (files != null && files.Any())
             {
-                // The current list is cleared only after a file has been chosen, so cancelling the
-                // picker keeps the existing items.
-                Reset();
-                // Only the first picked file is read. Deserialization may return null for an empty
-                // or "null" file, so callers check for null.
-                return File.ReadAllText(files.First().TryGetLocalPath()).Deserialize<List<T>>();
+                try
+                {
+                    // Only the first picked file is read. Deserialization may return null for an
+                    // empty or "null" file, so callers check for null.
+                    var items = File.ReadAllText(files.First().TryGetLocalPath()).Deserialize<List<T>>();
+                    // The current list is cleared only after a file has been read, so cancelling
+                    // the picker or a file that cannot be read keeps the existing items.
+                    Reset();
+                    return items;
+                }
+                catch (Exception ex)
+                {
+                    ShowOK(TranslationService.Instance.GetTranslatedValue("Error"), TranslationService.Instance.GetTranslatedValue("An unknown error occured:") + Environment.NewLine + Environment.NewLine + ex.Message);
+                }
             }
 
-            // When the picker is cancelled, an empty list is returned rather than null, and
-            // nothing is reset.
+            // When the picker is cancelled or the file cannot be read, an empty list is returned
+            // rather than null, and nothing is reset.
             return new List<T>();
         }
 
@@ -300,8 +308,15 @@ namespace BELTEZA.Game.RPG.Importer.ViewModels
 
             // Convert runs on a worker thread, so anything it does to the UI has to be marshalled
             // back; ShowOK does this through the dispatcher. The flag is cleared only after the
-            // task completes, and it stays true if Convert throws.
-            await Task.Factory.StartNew(Convert);
+            // task completes; an exception from Convert is shown and clears it too.
+            try
+            {
+                await Task.Factory.StartNew(Convert);
+            }
+            catch (Exception ex)
+            {
+                ShowOK(TranslationService.Instance.GetTranslatedValue("Error"), TranslationService.Instance.GetTranslatedValue("An unknown error occured:") + Environment.NewLine + Environment.NewLine + ex.Message);
+            }
 
             IsConverting = false;
         }
@@ -392,12 +407,14 @@ namespace BELTEZA.Game.RPG.Importer.ViewModels
             background.Width = overlayLayer.Bounds.Width;
             background.Height = overlayLayer.Bounds.Height;
             // This keeps the background sized to the overlay as the window changes. The handler is
-            // never removed, so it outlives the dialog.
-            window.PropertyChanged += (sender, e) =>
+            // removed when CloseDialog takes the background off the overlay.
+            EventHandler<AvaloniaPropertyChangedEventArgs> resize = (sender, e) =>
             {
                 background.Width = overlayLayer.Bounds.Width;
                 background.Height = overlayLayer.Bounds.Height;
             };
+            window.PropertyChanged += resize;
+            background.DetachedFromVisualTree += (sender, e) => window.PropertyChanged -= resize;
             overlayLayer?.Children.Add(background);
 
             // The size is set again from the window's own dimensions after the layer is attached,

@@ -102,7 +102,7 @@ namespace BELTEZA.Game.RPG.Importer.ViewModels
             
             if (loadedItems is not null)
             {
-                // LoadData has already reset the list when a file was chosen, so the loaded items
+                // LoadData has already reset the list when a file was read, so the loaded items
                 // replace the old ones rather than being appended to them.
                 foreach (var item in loadedItems)
                 {
