@@ -71,10 +71,7 @@ public class RowTests
         File.WriteAllText(path, new List<TilesetImportModel> { tilesetRow }.Serialize());
         TestApp.Pick(path);
         var tab = new CharacterViewModel();
-        var window = new Window { Content = tab };
-        window.Show();
-        Dispatcher.UIThread.RunJobs();
-        var rows = (IList<CharacterImportModel>)window.GetVisualDescendants().OfType<ListBox>().Single().ItemsSource;
+        var (window, rows) = Show(tab);
         tab.AddCommand.Execute(null);
         tab.AddCommand.Execute(null);
 
@@ -136,10 +133,7 @@ public class RowTests
     private static IList<T> AddCloneRemove<T>(TabItemViewModel<T> tab, ICommand add, ICommand clone, ICommand remove, Action<T> change)
         where T : class
     {
-        var window = new Window { Content = tab };
-        window.Show();
-        Dispatcher.UIThread.RunJobs();
-        var rows = (IList<T>)window.GetVisualDescendants().OfType<ListBox>().Single().ItemsSource;
+        var (window, rows) = Show(tab);
         Assert.False(tab.SaveCommand.CanExecute(null));
 
         add.Execute(null);
@@ -161,5 +155,17 @@ public class RowTests
         Assert.False(tab.ConvertCommand.CanExecute(null));
         window.Close();
         return kept;
+    }
+
+    /// <summary>
+    /// Shows the tab in a window and returns the list its view's ListBox shows.
+    /// </summary>
+    private static (Window, IList<T>) Show<T>(TabItemViewModel<T> tab)
+        where T : class
+    {
+        var window = new Window { Content = tab };
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        return (window, (IList<T>)window.GetVisualDescendants().OfType<ListBox>().Single().ItemsSource);
     }
 }

@@ -13,8 +13,8 @@ using System.Collections.Generic;
 namespace BELTEZA.Game.RPG.Importer.Tests;
 
 /// <summary>
-/// Starts the program's own App on Avalonia's headless platform, whose file pickers answer the
-/// file that <see cref="Pick"/> names.
+/// Starts the program's own App on Avalonia's headless platform, whose open-file picker answers
+/// the file that <see cref="Pick"/> names.
 /// </summary>
 public static class TestApp
 {
@@ -32,6 +32,5 @@ public static class TestApp
         var file = Substitute.For<IStorageFile>();
         file.Path.Returns(new Uri(path));
         Picker.OpenFilePickerAsync(default).ReturnsForAnyArgs(new List<IStorageFile> { file });
-        Picker.SaveFilePickerAsync(default).ReturnsForAnyArgs(file);
     }
 }
