@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Input;
 using Avalonia.Controls;
 using Avalonia.Platform.Storage;
+using BELTEZA.Game.Editors.Shared.Services;
 using BELTEZA.Game.RPG.Importer.Models.Characters;
 using BELTEZA.Game.RPG.Models.Characters;
 using BELTEZA.Game.Shared.Extensions;
@@ -78,9 +79,9 @@ public class CharacterImportModel : Observable
     private async void SetInputFile(ValueContainer<string> container)
     {
         // Input Image File
-        var result = await TopLevel.GetTopLevel(App.Shell as Avalonia.Visual).StorageProvider.OpenFilePickerAsync(new() { 
+        var result = await TopLevel.GetTopLevel(App.Shell).StorageProvider.OpenFilePickerAsync(new() { 
             AllowMultiple = true,
-            FileTypeFilter = [ new Avalonia.Platform.Storage.FilePickerFileType(Editors.Shared.Services.TranslationService.Instance.GetTranslatedValue("Image files")) { Patterns = ["*.png", "*.bmp"] } ] 
+            FileTypeFilter = [ new FilePickerFileType(TranslationService.Instance.GetTranslatedValue("Image files")) { Patterns = ["*.png", "*.bmp"] } ] 
         });
 
         if (result?.Any() ?? false)
@@ -100,9 +101,9 @@ public class CharacterImportModel : Observable
     private async void SetOutputFile()
     {
         // Output Image File
-        var result = await TopLevel.GetTopLevel(App.Shell as Avalonia.Visual).StorageProvider.SaveFilePickerAsync(new()
+        var result = await TopLevel.GetTopLevel(App.Shell).StorageProvider.SaveFilePickerAsync(new()
         {
-            FileTypeChoices = [new Avalonia.Platform.Storage.FilePickerFileType(Editors.Shared.Services.TranslationService.Instance.GetTranslatedValue("Image files")) { Patterns = ["*.png"] }]
+            FileTypeChoices = [new FilePickerFileType(TranslationService.Instance.GetTranslatedValue("Image files")) { Patterns = ["*.png"] }]
         });
 
         // A cancelled save dialog gives null, which leaves the previous output path in place.

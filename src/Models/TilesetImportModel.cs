@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Input;
 using Avalonia.Controls;
 using Avalonia.Platform.Storage;
+using BELTEZA.Game.Editors.Shared.Services;
 using BELTEZA.Game.RPG.Importer.Models.Tilesets;
 using BELTEZA.Game.RPG.Models.Tilesets;
 using BELTEZA.Game.Shared.Extensions;
@@ -113,10 +114,10 @@ public class TilesetImportModel : Observable
     private async void SetInputFile(ValueContainer<string> container)
     {
         // Input Image File
-        var result = await TopLevel.GetTopLevel(App.Shell as Avalonia.Visual).StorageProvider.OpenFilePickerAsync(new()
+        var result = await TopLevel.GetTopLevel(App.Shell).StorageProvider.OpenFilePickerAsync(new()
         {
             AllowMultiple = true,
-            FileTypeFilter = [new Avalonia.Platform.Storage.FilePickerFileType(Editors.Shared.Services.TranslationService.Instance.GetTranslatedValue("Image files")) { Patterns = ["*.png", "*.bmp"] }]
+            FileTypeFilter = [new FilePickerFileType(TranslationService.Instance.GetTranslatedValue("Image files")) { Patterns = ["*.png", "*.bmp"] }]
         });
 
         if (result?.Any() ?? false)
@@ -134,9 +135,9 @@ public class TilesetImportModel : Observable
     private async void SetOutputFile()
     {
         // Output Image File
-        var result = await TopLevel.GetTopLevel(App.Shell as Avalonia.Visual).StorageProvider.SaveFilePickerAsync(new()
+        var result = await TopLevel.GetTopLevel(App.Shell).StorageProvider.SaveFilePickerAsync(new()
         {
-            FileTypeChoices = [new Avalonia.Platform.Storage.FilePickerFileType(Editors.Shared.Services.TranslationService.Instance.GetTranslatedValue("Image files")) { Patterns = ["*.png"] }]
+            FileTypeChoices = [new FilePickerFileType(TranslationService.Instance.GetTranslatedValue("Image files")) { Patterns = ["*.png"] }]
         });
 
         // A cancelled dialog returns null, so the existing output path is kept.

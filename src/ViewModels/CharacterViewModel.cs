@@ -11,7 +11,7 @@ namespace BELTEZA.Game.RPG.Importer.ViewModels;
 
 public class CharacterViewModel : TabItemViewModel<CharacterImportModel>
 {
-    private CharacterVersion selectedCharacterVersion = BELTEZA.Game.RPG.Importer.Models.CharacterVersion.RM2K3;
+    private CharacterVersion selectedCharacterVersion = CharacterVersion.RM2K3;
     private BulkObservableCollection<CharacterImportModel> Items { get; } = new BulkObservableCollection<CharacterImportModel>();
 
     /// <summary>

@@ -183,9 +183,9 @@ namespace BELTEZA.Game.RPG.Importer.ViewModels
             var files = await TopLevel.GetTopLevel(App.Shell).StorageProvider.OpenFilePickerAsync(new()
             {
                 AllowMultiple = false,
-                FileTypeFilter = new List<Avalonia.Platform.Storage.FilePickerFileType>()
+                FileTypeFilter = new List<FilePickerFileType>()
                     {
-                        new Avalonia.Platform.Storage.FilePickerFileType(TranslationService.Instance.GetTranslatedValue("JSON files"))
+                        new FilePickerFileType(TranslationService.Instance.GetTranslatedValue("JSON files"))
                         {
                             Patterns = new List<string> { "*.json" },
                         },
@@ -228,9 +228,9 @@ namespace BELTEZA.Game.RPG.Importer.ViewModels
         {
             var result = await TopLevel.GetTopLevel(App.Shell).StorageProvider.SaveFilePickerAsync(new()
             {
-                FileTypeChoices = new List<Avalonia.Platform.Storage.FilePickerFileType>()
+                FileTypeChoices = new List<FilePickerFileType>()
                     {
-                        new Avalonia.Platform.Storage.FilePickerFileType(TranslationService.Instance.GetTranslatedValue("JSON files"))
+                        new FilePickerFileType(TranslationService.Instance.GetTranslatedValue("JSON files"))
                         {
                             Patterns = new List<string> { "*.json" },
                         },
@@ -345,8 +345,8 @@ namespace BELTEZA.Game.RPG.Importer.ViewModels
 
             var dialog = new Border()
             {
-                Background = (IBrush)(TopLevel.GetTopLevel(window) as Window)?.FindResource("ThemeBackgroundBrush"),
-                BorderBrush = (IBrush)(TopLevel.GetTopLevel(window) as Window)?.FindResource("ThemeBorderHighBrush"),
+                Background = (IBrush)window.FindResource("ThemeBackgroundBrush"),
+                BorderBrush = (IBrush)window.FindResource("ThemeBorderHighBrush"),
                 BorderThickness = new Thickness(2),
                 CornerRadius = new CornerRadius(8),
                 Padding = new Thickness(10),
