@@ -11,8 +11,3 @@ public class TranslationMarkupExtension(string key) : MarkupExtension
 {
     public override object ProvideValue(IServiceProvider serviceProvider) => TranslationService.Instance.GetTranslatedValue(key);
 }
-
-/// <summary>
-/// The same extension spelt <c>{me:Translation Key}</c>.
-/// </summary>
-public class TranslationExtension(string key) : TranslationMarkupExtension(key);
